@@ -85,10 +85,8 @@ namespace AdbTools
         /// <returns></returns>
         private static string GetVersionName(string info)
         {
-            // Because the input was lowercased by the caller, this mixed-case key only matches if
-            // the caller skipped ToLower; with lowercased text IndexOf returns -1 and the method
-            // returns "".
-            string str = "versionName";
+            // The caller lowercased the text, so the key is lowercase too.
+            string str = "versionname";
             //返回一个索引。
             int index = info.IndexOf(str, 0, info.Length);
 
