@@ -11,7 +11,7 @@ namespace AdbTools
     public static class Proxy
     {
         /// <summary>
-        /// 发送GET请求
+        /// 发送GET请求，使用默认的代理
         /// </summary>
         /// <param name="url">请求的地址</param>
         /// <returns>返回的内容，请求失败时返回""</returns>
@@ -19,9 +19,7 @@ namespace AdbTools
         {
             try
             {
-                HttpWebRequest request = (HttpWebRequest)System.Net.WebRequest.Create(url);
-                request.Method = "GET";
-                request.Proxy = System.Net.WebRequest.DefaultWebProxy;
+                System.Net.WebRequest request = System.Net.WebRequest.Create(url);
                 using (WebResponse response = request.GetResponse())
                 using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
