@@ -35,13 +35,12 @@ namespace AdbTools
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.StandardOutputEncoding = UTF8Encoding.UTF8;
             p.Start();//启动程序
+            // stderr is drained in the background so that a full error pipe cannot stall aapt.
+            p.BeginErrorReadLine();
             string result = null;
-            // Only standard output is read; stderr is redirected but never drained, and the
-            // process is not waited on or disposed.
             result = p.StandardOutput.ReadToEnd();//aapt输出的时utf8编码
-            // Lowercasing makes every later search case-insensitive, but also lowercases the
-            // returned package name, label and version.
-            result = result.ToLower();
+            p.WaitForExit();
+            p.Close();
             
             //提取apk的包名
             apkName = GetName(result);
@@ -85,8 +84,7 @@ namespace AdbTools
         /// <returns></returns>
         private static string GetVersionName(string info)
         {
-            // The caller lowercased the text, so the key is lowercase too.
-            string str = "versionname";
+            string str = "versionName";
             //返回一个索引。
             int index = info.IndexOf(str, 0, info.Length);
 
@@ -151,15 +149,17 @@ namespace AdbTools
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.StandardOutputEncoding = UTF8Encoding.UTF8;
             p.Start();//启动程序
+            p.BeginErrorReadLine();
             string result = null;
             result = p.StandardOutput.ReadToEnd();//aapt输出的时utf8编码
+            p.WaitForExit();
+            p.Close();
             // ReadToEnd returns an empty string rather than null at end of stream, so an empty
             // result continues to the search below.
             if (result == null)
             {
                 return null;
             }
-            result = result.ToLower();
             FileInfo apkFile = new FileInfo(file);
             string str = "icon";
             //返回一个索引。
@@ -172,8 +172,6 @@ namespace AdbTools
             string temp = result.Substring(index, end - index);
             int indxStart = temp.IndexOf("'", 0);
             int indxEnd = temp.IndexOf("'", indxStart + 1);
-            // The path is taken lowercased, and UnZipFile compares it to entry names
-            // case-sensitively, so an icon stored with uppercase letters is not found.
             string icopath = temp.Substring(indxStart + 1, indxEnd - indxStart - 1);
             string err = "";
             return UnZipFile(apkFile.FullName, icopath, out err);
@@ -223,10 +221,12 @@ namespace AdbTools
                             //从压缩流中读取图片
                             if (fileName != string.Empty)
                             {
-                                // The Bitmap reads from the zip stream, which is disposed when the
-                                // using block exits; GDI+ may need the source stream for the
-                                // bitmap's lifetime.
-                                Bitmap b= new Bitmap(s);
+                                // GDI+ needs the source stream for the bitmap's lifetime, and the zip
+                                // stream is disposed when the using block exits, so the image is
+                                // copied into a memory stream that the bitmap keeps.
+                                MemoryStream ms = new MemoryStream();
+                                s.CopyTo(ms);
+                                Bitmap b= new Bitmap(ms);
                                 return b;
                             }
                             return null;
@@ -240,7 +240,8 @@ namespace AdbTools
             catch (Exception ex)
             {
                 // Any failure, including a corrupt archive or undecodable image, returns null with
-                // err left as "".
+                // the exception's message in err.
+                err = ex.Message;
                 return null;
             }
             return null;
@@ -306,21 +307,22 @@ namespace AdbTools
                     FileStream streamWriter = null;
                     if (fileName != string.Empty)
                     {
-                        // Only .txt and .png entries get a target; any other entry leaves
-                        // streamWriter null and the Write below throws, ending extraction.
+                        // Only .txt and .png entries get a target; any other entry is skipped.
                         if (Path.GetExtension(fileName) == ".txt")
                         {
                             streamWriter = File.Create(ebookPath);
                         }
                         if (Path.GetExtension(fileName) == ".png")
                         {
-                            // This checks and deletes a file named after the bare entry name in
-                            // the current working directory, not in ebookdirectory.
-                            if (File.Exists(fileName))//这一块是针对压缩包里选了多个文件就会删除这个文件的问题
+                            if (File.Exists(ebookImagePath))//这一块是针对压缩包里选了多个文件就会删除这个文件的问题
                             {
-                                File.Delete(fileName);
+                                File.Delete(ebookImagePath);
                             }
                             streamWriter = File.Create(ebookImagePath);
+                        }
+                        if (streamWriter == null)
+                        {
+                            continue;
                         }
                         int size = 2048;
                         byte[] data = new byte[2048];

@@ -119,8 +119,7 @@ namespace AdbTools
             StreamReader StrRead = pro.StandardOutput;
             string Line = StrRead.ReadLine();
 
-            // The last line read before EndOfStream becomes true is never examined.
-            while (!(StrRead.EndOfStream))
+            while (Line != null)
             {
                 if (!(string.IsNullOrEmpty(Line)))
                 {

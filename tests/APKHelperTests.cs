@@ -47,7 +47,7 @@ namespace AdbTools.Tests
             string apkName, softnam, banben;
             APKHelper.GetAPKInfor(Apk, out apkName, out softnam, out banben);
             Assert.Equal("org.adbtools.sample", apkName);
-            Assert.Equal("sample tool", softnam);
+            Assert.Equal("Sample Tool", softnam);
             Assert.Equal("2.5.1", banben);
         }
 
@@ -76,7 +76,10 @@ namespace AdbTools.Tests
             string dir = NewFolder();
             byte[] text = Encoding.UTF8.GetBytes("第一章");
             byte[] cover = File.ReadAllBytes(Apk);
-            string zip = MakeZip(dir, "book.zip", Tuple.Create("book.txt", text), Tuple.Create("cover.png", cover));
+            // A file in the working directory named like the cover entry is none of the archive's.
+            string unrelated = Path.GetFullPath("cover-" + Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllText(unrelated, "");
+            string zip = MakeZip(dir, "book.zip", Tuple.Create("book.txt", text), Tuple.Create(Path.GetFileName(unrelated), cover));
             string target = Path.Combine(dir, "out") + Path.DirectorySeparatorChar;
             string ebookPath, ebookImagePath;
 
@@ -85,16 +88,17 @@ namespace AdbTools.Tests
             Assert.Equal(cover, File.ReadAllBytes(ebookImagePath));
             Assert.Equal(Path.Combine(dir, "out", "book.txt"), Path.GetFullPath(ebookPath));
             Assert.Equal(Path.Combine(dir, "out", "Image", "book.png"), Path.GetFullPath(ebookImagePath));
+            Assert.True(File.Exists(unrelated));
+            File.Delete(unrelated);
 
             APKHelper.UnZipEbook(zip, target, out ebookPath, out ebookImagePath);
             Assert.Equal("book(1).txt", Path.GetFileName(ebookPath));
             Assert.Equal("book(1).png", Path.GetFileName(ebookImagePath));
             Assert.Equal(text, File.ReadAllBytes(ebookPath));
 
-            string mixed = MakeZip(dir, "mixed.zip", Tuple.Create("book.txt", text), Tuple.Create("notes.md", text));
+            string mixed = MakeZip(dir, "mixed.zip", Tuple.Create("notes.md", text), Tuple.Create("book.txt", text));
             APKHelper.UnZipEbook(mixed, target, out ebookPath, out ebookImagePath);
-            Assert.Equal("", ebookPath);
-            Assert.Equal("", ebookImagePath);
+            Assert.Equal(text, File.ReadAllBytes(ebookPath));
         }
 
         [Fact]
