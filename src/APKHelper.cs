@@ -37,8 +37,7 @@ namespace AdbTools
             p.Start();//启动程序
             // stderr is drained in the background so that a full error pipe cannot stall aapt.
             p.BeginErrorReadLine();
-            string result = null;
-            result = p.StandardOutput.ReadToEnd();//aapt输出的时utf8编码
+            string result = p.StandardOutput.ReadToEnd();//aapt输出的时utf8编码
             p.WaitForExit();
             p.Close();
             
@@ -139,7 +138,7 @@ namespace AdbTools
         public static Bitmap GetIco(string file)
         {
             Process p = new Process();
-            p.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + "\\apktool\\aapt.exe"; ;     //命令行程序,Android开发工具包Bulid-Tools的一个程序
+            p.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + "\\apktool\\aapt.exe";     //命令行程序,Android开发工具包Bulid-Tools的一个程序
             p.StartInfo.Arguments = "d badging \"" + file + "\"";
             p.StartInfo.UseShellExecute = false;       //是否使用Shell
             p.StartInfo.RedirectStandardInput = true; //接受来自调用程序的输入信息
@@ -150,8 +149,7 @@ namespace AdbTools
             p.StartInfo.StandardOutputEncoding = UTF8Encoding.UTF8;
             p.Start();//启动程序
             p.BeginErrorReadLine();
-            string result = null;
-            result = p.StandardOutput.ReadToEnd();//aapt输出的时utf8编码
+            string result = p.StandardOutput.ReadToEnd();//aapt输出的时utf8编码
             p.WaitForExit();
             p.Close();
             // ReadToEnd returns an empty string rather than null at end of stream, so an empty
@@ -173,8 +171,7 @@ namespace AdbTools
             int indxStart = temp.IndexOf("'", 0);
             int indxEnd = temp.IndexOf("'", indxStart + 1);
             string icopath = temp.Substring(indxStart + 1, indxEnd - indxStart - 1);
-            string err = "";
-            return UnZipFile(apkFile.FullName, icopath, out err);
+            return UnZipFile(apkFile.FullName, icopath, out string err);
         }
         /// <summary>
         /// 从压缩包中指定的文件中读取图片，返回指定文件的图片
@@ -210,14 +207,8 @@ namespace AdbTools
                     {
                         if (icopath.Equals(theEntry.Name))
                         {
-                            string directoryName = Path.GetDirectoryName(theEntry.Name);
                             string fileName = Path.GetFileName(theEntry.Name);
 
-                            // directoryName is adjusted but never used afterward.
-                            if (!directoryName.EndsWith("\\"))
-                            {
-                                directoryName = directoryName + "\\";
-                            }
                             //从压缩流中读取图片
                             if (fileName != string.Empty)
                             {
@@ -226,8 +217,7 @@ namespace AdbTools
                                 // copied into a memory stream that the bitmap keeps.
                                 MemoryStream ms = new MemoryStream();
                                 s.CopyTo(ms);
-                                Bitmap b= new Bitmap(ms);
-                                return b;
+                                return new Bitmap(ms);
                             }
                             return null;
 
@@ -252,8 +242,8 @@ namespace AdbTools
         /// <param name="str_HardDiskName">手机sd卡在手机上的分区名，一般是"/sdcard/"</param>
         public static void GetHardDiskFreeSpace(string str_HardDiskName)
         {
-            System.IO.DriveInfo[] drives = DriveInfo.GetDrives();
-            foreach (System.IO.DriveInfo drive in drives)
+            DriveInfo[] drives = DriveInfo.GetDrives();
+            foreach (DriveInfo drive in drives)
             {
                 // The name must match DriveInfo.Name exactly, including trailing separator; with
                 // no match the stored values stay unchanged.
@@ -325,7 +315,7 @@ namespace AdbTools
                             continue;
                         }
                         int size = 2048;
-                        byte[] data = new byte[2048];
+                        byte[] data = new byte[size];
 
                         while (true)
                         {
@@ -348,7 +338,7 @@ namespace AdbTools
                 // stream is harmless.
                 s.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // On any failure both outputs are cleared so callers can detect failure by an
                 // empty path; a partly written file may remain.

@@ -5,7 +5,6 @@ using System.Management;
 using System.IO;
 using System.Net;
 using System.Windows.Forms;
-using System.Xml;
 using System.Data;
 using System.Diagnostics;
 using System.Security.Cryptography;
@@ -49,6 +48,8 @@ namespace AdbTools
              }
              activeStr +="_"+ motherBoardId;//再加入主板序列号
              activeStr += "_" + GetNetCardMacAddress();//最后加入网卡物理地址
+             // Unused, but it pays the first MD5.Create's start-up cost before the two DateTime.Now
+             // reads below, and so keeps the gap between them short.
              MD5 md5 = MD5.Create();
              // The content and check value each call DateTime.Now separately; if the second
              // changes between the calls, they carry different timestamps.
@@ -63,7 +64,6 @@ namespace AdbTools
              // to Actived.xml.
              if (!strRet.Contains("100"))
              {
-                 XmlDocument doc = new XmlDocument();
                  string path = Application.StartupPath + "\\Actived.xml";
                  if (File.Exists(path))
                  {
@@ -161,8 +161,7 @@ namespace AdbTools
             if (File.Exists(path))
             {
 
-                string channelString = File.ReadAllText(path);
-                return channelString;
+                return File.ReadAllText(path);
             }
             else
             {
@@ -178,7 +177,7 @@ namespace AdbTools
         /// <returns>激活请求的内容字符串</returns>
         private static string CreatActivedString()
         {
-            string strTemp = Application.ProductVersion.ToString() + "_" + ActivedStat.GetSettingString("Cid") + "_" + ActivedStat.GetSettingString("CSid");
+            string strTemp = Application.ProductVersion + "_" + ActivedStat.GetSettingString("Cid") + "_" + ActivedStat.GetSettingString("CSid");
             strTemp = strTemp+activeStr;
             // The timestamp makes every request string unique per second.
             strTemp = strTemp + "_"+System.DateTime.Now.ToString("yyyyMMddHHmmss");
@@ -194,7 +193,7 @@ namespace AdbTools
         {
             // Same fields and order as CreatActivedString with the "10001_" prefix and a fixed
             // suffix, so the server can recompute the hash.
-            string str = @"10001_" + Application.ProductVersion.ToString() + "_" + ActivedStat.GetSettingString("Cid") + "_" + ActivedStat.GetSettingString("CSid");
+            string str = @"10001_" + Application.ProductVersion + "_" + ActivedStat.GetSettingString("Cid") + "_" + ActivedStat.GetSettingString("CSid");
             str = str + activeStr;
             MD5 md51 = MD5.Create();
             str = str + "_" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + "_YOUR_VERIFY_SALT";
@@ -202,9 +201,8 @@ namespace AdbTools
             // differently across locales.
             byte[] passWordByte = md51.ComputeHash(ASCIIEncoding.Default.GetBytes(str));
             str = BitConverter.ToString(passWordByte);
-            string replaceChar = "-";
             // For bytes 0A 1B the result is "0A1B": uppercase hex without separators.
-            str = str.Replace(replaceChar, "");
+            str = str.Replace("-", "");
 
             return str;
         }
