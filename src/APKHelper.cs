@@ -167,10 +167,10 @@ namespace AdbTools
                 return null;
             }
             int end = result.IndexOf(" ", index + str.Length);
-            string temp = result.Substring(index, end - index);
-            int indxStart = temp.IndexOf("'", 0);
-            int indxEnd = temp.IndexOf("'", indxStart + 1);
-            string icopath = temp.Substring(indxStart + 1, indxEnd - indxStart - 1);
+            string iconAttribute = result.Substring(index, end - index);
+            int indxStart = iconAttribute.IndexOf("'", 0);
+            int indxEnd = iconAttribute.IndexOf("'", indxStart + 1);
+            string icopath = iconAttribute.Substring(indxStart + 1, indxEnd - indxStart - 1);
             return UnZipFile(apkFile.FullName, icopath, out string err);
         }
         /// <summary>
@@ -267,7 +267,7 @@ namespace AdbTools
             try
             {
                 ZipEntry theEntry;
-                string path1 = ebookdirectory + "Image";
+                string imageDirectory = ebookdirectory + "Image";
                 // The text file is named after the archive, not the entry, so every .txt entry
                 // overwrites the same file.
                 ebookPath = ebookdirectory +"\\"+Path.GetFileNameWithoutExtension(zipFilePath)+".txt";
@@ -281,7 +281,7 @@ namespace AdbTools
                 }
                 // The image shares the text file's base name, so a renamed text file also gets a
                 // distinct image name.
-                ebookImagePath = path1 +"\\"+ Path.GetFileNameWithoutExtension(ebookPath)+".png";
+                ebookImagePath = imageDirectory +"\\"+ Path.GetFileNameWithoutExtension(ebookPath)+".png";
                 //如果前面的名字可用，这个名字也会可用
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
@@ -289,9 +289,9 @@ namespace AdbTools
                     {
                         Directory.CreateDirectory(ebookdirectory);//生成解压目录 
                     }
-                    if (!Directory.Exists(path1))
+                    if (!Directory.Exists(imageDirectory))
                     {
-                        Directory.CreateDirectory(path1);//生成解压目录 
+                        Directory.CreateDirectory(imageDirectory);//生成解压目录 
                     }
                     string fileName = Path.GetFileName(theEntry.Name);
                     FileStream streamWriter = null;
@@ -360,10 +360,10 @@ namespace AdbTools
             // Builds "name(i).ext" until a free name is found; each pass strips the previous
             // "(i-1)" suffix before appending the next.
             int i = 1;
-            int b = path.Length;//最初的文件名的长度
+            int originalLength = path.Length;//最初的文件名的长度
             while (true)
             {
-                int l = path.Length;//新文件名的长度
+                int currentLength = path.Length;//新文件名的长度
                 int lastIndex = 0;//路径中最后一个.的位置
                 //如果文件不存在，就返回这个文件名
                 if (!File.Exists(path))
@@ -371,24 +371,23 @@ namespace AdbTools
                     break;
                 }
                 lastIndex = path.LastIndexOf(".");//获取文件路径中"."最后一次出现的地方的索引
-                string path1 = "";//不包含扩展名的文件路径
-                string sourcesubstring = "";//扩展名
-                if (b != l)//如果文件名改变过了，使用这个，
+                string pathWithoutExtension = "";//不包含扩展名的文件路径
+                string extension = "";//扩展名
+                if (originalLength != currentLength)//如果文件名改变过了，使用这个，
                 {
-                    sourcesubstring = path.Substring(lastIndex + 1);
+                    extension = path.Substring(lastIndex + 1);
                     // For "a(1).txt" with i=2: lastIndex of "." is 4, minus 3 minus 1 plus 1 gives
                     // 1, so the base is "a" and the next try is "a(2).txt".
                     lastIndex = lastIndex - 3 - (i - 1).ToString().Length + 1;//"("+i-1.ToString()+").".Length=3+(i-1).ToString().Length
-                    path1 = path.Substring(0, lastIndex);//不包含扩展名的文件路径
+                    pathWithoutExtension = path.Substring(0, lastIndex);//不包含扩展名的文件路径
                 }
                 else//如果没有改变过，
                 {
                     // With no "." in the path, lastIndex is -1 and Substring throws.
-                    path1 = path.Substring(0, lastIndex);//不包含扩展名的文件路径
-                    sourcesubstring = path.Substring(lastIndex + 1);//扩展名
+                    pathWithoutExtension = path.Substring(0, lastIndex);//不包含扩展名的文件路径
+                    extension = path.Substring(lastIndex + 1);//扩展名
                 }
-                StringBuilder path2 = new StringBuilder();
-                path = path2.Append(path1).Append("(").Append(i).Append(").").Append(sourcesubstring).ToString();
+                path = new StringBuilder().Append(pathWithoutExtension).Append("(").Append(i).Append(").").Append(extension).ToString();
                 i++;
             }
             return path;

@@ -24,26 +24,26 @@ namespace AdbTools
          public static void ActivedRequest()
          {
              //获取CPU的ID
-             ManagementClass mc = new ManagementClass("Win32_Processor");
-             ManagementObjectCollection mmc = mc.GetInstances();
+             ManagementClass processorClass = new ManagementClass("Win32_Processor");
+             ManagementObjectCollection processors = processorClass.GetInstances();
              string processorId = null;
 
-             foreach (ManagementObject mm in mmc)
+             foreach (ManagementObject processor in processors)
              {                 
                      // Only the first processor is used; a null ProcessorId value makes ToString
                      // throw.
-                     processorId = mm.Properties["ProcessorId"].Value.ToString();                 
+                     processorId = processor.Properties["ProcessorId"].Value.ToString();                 
                  break;
              }
              //先加入CPU的ID
              activeStr = "_" + processorId;
              //获取主板序列号
-             ManagementClass mc1 = new ManagementClass("Win32_BaseBoard");
-             ManagementObjectCollection mmc1 = mc1.GetInstances();
+             ManagementClass boardClass = new ManagementClass("Win32_BaseBoard");
+             ManagementObjectCollection boards = boardClass.GetInstances();
              string motherBoardId =null;
-             foreach (ManagementObject mm in mmc1)
+             foreach (ManagementObject board in boards)
              {
-                 motherBoardId = mm.Properties["SerialNumber"].Value.ToString();
+                 motherBoardId = board.Properties["SerialNumber"].Value.ToString();
                  break;
              }
              activeStr +="_"+ motherBoardId;//再加入主板序列号
@@ -195,12 +195,12 @@ namespace AdbTools
             // suffix, so the server can recompute the hash.
             string str = @"10001_" + Application.ProductVersion + "_" + ActivedStat.GetSettingString("Cid") + "_" + ActivedStat.GetSettingString("CSid");
             str = str + activeStr;
-            MD5 md51 = MD5.Create();
+            MD5 md5 = MD5.Create();
             str = str + "_" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + "_YOUR_VERIFY_SALT";
             // Encoding.Default is the system ANSI code page, so non-ASCII identifiers hash
             // differently across locales.
-            byte[] passWordByte = md51.ComputeHash(ASCIIEncoding.Default.GetBytes(str));
-            str = BitConverter.ToString(passWordByte);
+            byte[] hashBytes = md5.ComputeHash(Encoding.Default.GetBytes(str));
+            str = BitConverter.ToString(hashBytes);
             // For bytes 0A 1B the result is "0A1B": uppercase hex without separators.
             str = str.Replace("-", "");
 
