@@ -171,7 +171,8 @@ namespace AdbTools
             int indxStart = iconAttribute.IndexOf("'", 0);
             int indxEnd = iconAttribute.IndexOf("'", indxStart + 1);
             string icopath = iconAttribute.Substring(indxStart + 1, indxEnd - indxStart - 1);
-            return UnZipFile(apkFile.FullName, icopath, out string err);
+            string err = "";
+            return UnZipFile(apkFile.FullName, icopath, out err);
         }
         /// <summary>
         /// 从压缩包中指定的文件中读取图片，返回指定文件的图片
@@ -242,8 +243,8 @@ namespace AdbTools
         /// <param name="str_HardDiskName">手机sd卡在手机上的分区名，一般是"/sdcard/"</param>
         public static void GetHardDiskFreeSpace(string str_HardDiskName)
         {
-            DriveInfo[] drives = DriveInfo.GetDrives();
-            foreach (DriveInfo drive in drives)
+            System.IO.DriveInfo[] drives = DriveInfo.GetDrives();
+            foreach (System.IO.DriveInfo drive in drives)
             {
                 // The name must match DriveInfo.Name exactly, including trailing separator; with
                 // no match the stored values stay unchanged.
