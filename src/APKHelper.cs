@@ -215,9 +215,11 @@ namespace AdbTools
                             {
                                 // GDI+ needs the source stream for the bitmap's lifetime, and the zip
                                 // stream is disposed when the using block exits, so the image is
-                                // copied into a memory stream that the bitmap keeps.
+                                // copied into a memory stream that the bitmap keeps; the copy leaves the
+                                // memory stream at its end, so it is rewound for the bitmap to read.
                                 MemoryStream ms = new MemoryStream();
                                 s.CopyTo(ms);
+                                ms.Position = 0;
                                 return new Bitmap(ms);
                             }
                             return null;
